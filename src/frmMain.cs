@@ -565,6 +565,7 @@ namespace mStayConnected
 		{
 			myDisposeTAPI();
 			myNotifyIcon.Remove();
+			this.Closing -= new System.ComponentModel.CancelEventHandler(this.frmMain_Closing);
 			Application.Exit();
 		}
 
@@ -712,6 +713,7 @@ namespace mStayConnected
 			{
 				myDisposeTAPI();
 				myNotifyIcon.Remove();
+				this.Closing -= new System.ComponentModel.CancelEventHandler(this.frmMain_Closing);
 				Application.Exit();
 			}
 		}
