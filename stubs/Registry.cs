@@ -1,6 +1,6 @@
 // Stand-in for EvveRix.Registry, the device's registry: handed on to Microsoft.Win32.Registry.
-// Values are kept as the text written, whatever type they are given; ReadDWord reads a DWORD as
-// it is, and that text's UTF-16 bytes as a little-endian DWORD, as the device does.
+// Values keep the text written, whatever type they are given; ReadDWord reads a DWORD as it is,
+// and a text's UTF-16 bytes as a little-endian DWORD, as the device does.
 using System;
 using System.Collections;
 using System.Text;
@@ -41,23 +41,34 @@ namespace EvveRix.Registry
 			myKeys.Remove(mdw);
 		}
 
+		// REG_SZ is kept as a string, and any other type as the text's UTF-16 bytes, as the device
+		// keeps a value's data whatever its type.
 		public void WriteString(UInt32 mdw, string stName, string stType, string stValue)
 		{
-			using (RegistryKey myOpenKey = myKey(mdw)) myOpenKey.SetValue(stName, stValue);
+			using (RegistryKey myOpenKey = myKey(mdw))
+			{
+				if (stType=="REG_SZ") myOpenKey.SetValue(stName, stValue);
+				else myOpenKey.SetValue(stName, Encoding.Unicode.GetBytes(stValue));
+			}
+		}
+
+		private object myData(UInt32 mdw, string stName)
+		{
+			using (RegistryKey myOpenKey = myKey(mdw)) return myOpenKey.GetValue(stName, "");
 		}
 
 		public string ReadString(UInt32 mdw, string stName)
 		{
-			using (RegistryKey myOpenKey = myKey(mdw)) return Convert.ToString(myOpenKey.GetValue(stName, ""));
+			object myValue = myData(mdw, stName);
+			return myValue is byte[] ? Encoding.Unicode.GetString((byte[])myValue) : Convert.ToString(myValue);
 		}
 
 		public int ReadDWord(UInt32 mdw, string stName)
 		{
-			object myValue;
-			using (RegistryKey myOpenKey = myKey(mdw)) myValue = myOpenKey.GetValue(stName, "");
+			object myValue = myData(mdw, stName);
 			if (myValue is int) return (int)myValue;
 			byte[] myBytes = new byte[4];
-			byte[] myText = Encoding.Unicode.GetBytes(Convert.ToString(myValue));
+			byte[] myText = myValue as byte[] ?? Encoding.Unicode.GetBytes(Convert.ToString(myValue));
 			Array.Copy(myText, myBytes, Math.Min(4, myText.Length));
 			return BitConverter.ToInt32(myBytes, 0);
 		}
