@@ -41,6 +41,7 @@ namespace mStayConnected
 
 		internal InputPanel myInputPanel;
 
+		[StructLayout(LayoutKind.Sequential)]
 		public class ProcessInfo 
 		{
 			public IntPtr hProcess;
@@ -844,7 +845,7 @@ namespace mStayConnected
 			// Requesting a web page is what makes the device dial a data connection. The response
 			// itself is ignored, and any failure is swallowed.
 			HttpWebRequest myWebRequest = (HttpWebRequest)WebRequest.Create(stPingURL);
-			myWebRequest.Timeout=10;
+			myWebRequest.Timeout=10000;
 			try
 			{
 				HttpWebResponse myWebResponse = (HttpWebResponse)myWebRequest.GetResponse();
@@ -1277,6 +1278,7 @@ namespace mStayConnected
               MyString=DateTime.Today.ToShortDateString();
               stCoded=myRegistration.Hash(MyString);
               mdw = myRegistry.OpenKey("HKCR", stRegKey);
+              lblDays.Text="Trial time remaining: 15 days";
               boLicensed=true;
               if (mdw!=0)
               {

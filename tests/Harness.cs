@@ -21,7 +21,7 @@ namespace mStayConnected.Tests
 
 		static Harness()
 		{
-			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "mStayConnected.Tests." + Process.GetCurrentProcess().Id));
+			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "mStayConnected.Tests"));
 		}
 
 		public Harness()
@@ -47,7 +47,11 @@ namespace mStayConnected.Tests
 
 		public static object Stored(string stName)
 		{
-			using (RegistryKey myKey = Registry.LocalMachine.CreateSubKey(frmMain.stAppKey.Substring(1))) return myKey.GetValue(stName);
+			using (RegistryKey myKey = Registry.LocalMachine.CreateSubKey(frmMain.stAppKey.Substring(1)))
+			{
+				object myValue = myKey.GetValue(stName);
+				return myValue is byte[] ? System.Text.Encoding.Unicode.GetString((byte[])myValue) : myValue;
+			}
 		}
 
 		public static frmMain Open()
