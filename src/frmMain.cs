@@ -843,11 +843,11 @@ namespace mStayConnected
 			boThreadRunning=true;
 			myInitialiseTAPI();
 			// Requesting a web page is what makes the device dial a data connection. The response
-			// itself is ignored, and any failure is swallowed.
-			HttpWebRequest myWebRequest = (HttpWebRequest)WebRequest.Create(stPingURL);
-			myWebRequest.Timeout=10000;
+			// itself is ignored, and any failure, an unusable Ping URL included, is swallowed.
 			try
 			{
+				HttpWebRequest myWebRequest = (HttpWebRequest)WebRequest.Create(stPingURL);
+				myWebRequest.Timeout=10000;
 				HttpWebResponse myWebResponse = (HttpWebResponse)myWebRequest.GetResponse();
 				myWebResponse.Close();
 			}
@@ -856,18 +856,27 @@ namespace mStayConnected
 			}
 			// The connected or disconnected status and the fail sound are updated only when audio
 			// is enabled. With audio disabled, the status is left to the next timer tick.
+			// A host name that does not resolve counts as disconnected, as it does on a timer tick.
 			if (inDisableAudio==0)
 			{
-				string myHost = Dns.GetHostName();
-				IPHostEntry myIpHostEntry = Dns.GetHostByName(myHost);
-				if (myIpHostEntry.AddressList[0].ToString()==IPAddress.Loopback.ToString())
+				try
+				{
+					string myHost = Dns.GetHostName();
+					IPHostEntry myIpHostEntry = Dns.GetHostByName(myHost);
+					if (myIpHostEntry.AddressList[0].ToString()==IPAddress.Loopback.ToString())
+					{
+						mySoundFail();
+						this.Invoke(new EventHandler(this.myIsDisconnected));
+					}
+					else
+					{
+						this.Invoke(new EventHandler(this.myIsConnected));
+					}
+				}
+				catch
 				{
 					mySoundFail();
 					this.Invoke(new EventHandler(this.myIsDisconnected));
-				}
-				else
-				{
-					this.Invoke(new EventHandler(this.myIsConnected));
 				}
 			}
 
@@ -1354,7 +1363,8 @@ namespace mStayConnected
 
 				LINEEQUIPSTATE myEquipmentState=0;
 				LINERADIOSUPPORT myRadioSupport=0;
-				NativeTapi.lineGetEquipmentState(myLine.hLine, out myEquipmentState, out myRadioSupport);
+				// With no line open, the equipment state stays unknown and the tick does not dial.
+				if(myLine!=null) NativeTapi.lineGetEquipmentState(myLine.hLine, out myEquipmentState, out myRadioSupport);
 
 				// A redial starts only when the radio reports full equipment state, the address
 				// check failed, and auto-dial is enabled (NoDial == 0).
@@ -1390,7 +1400,7 @@ namespace mStayConnected
 			if (mdw!=0)
 			{
         stPingURL=txtPingURL.Text;
-				myRegistry.WriteString(mdw, "PingURL", "REG_DWORD",stPingURL);
+				myRegistry.WriteString(mdw, "PingURL", "REG_SZ",stPingURL);
 			}
 			myRegistry.CloseKey(mdw);
 		}

@@ -65,6 +65,7 @@ namespace mStayConnected.Tests
 			}
 			Assert.Equal("-", Stored("CheckEvery"));
 			Assert.Equal("http://localhost/ping", Stored("PingURL"));
+			using (RegistryKey myKey = Registry.LocalMachine.OpenSubKey(frmMain.stAppKey.Substring(1))) Assert.IsType<string>(myKey.GetValue("PingURL"));
 			myForm.Dispose();
 
 			myForm = Open();
@@ -151,6 +152,20 @@ namespace mStayConnected.Tests
 						Assert.Equal("/ping", myContext.Request.Url.AbsolutePath);
 						myContext.Response.Close();
 						Assert.True(Pump(() => myButton.Enabled && myMenu.Enabled));
+					}
+					// A Ping URL typed without its scheme, and a host name that does not resolve,
+					// count as a failed connect.
+					string stHost = Dns.GetHostName();
+					Get<TextBox>(myForm, "txtPingURL").Text = "127.0.0.1/ping";
+					Sh("hostname nowhere.invalid");
+					try
+					{
+						myButton.PerformClick();
+						Assert.True(Pump(() => myButton.Enabled && !myForm.boThreadRunning));
+					}
+					finally
+					{
+						Sh("hostname " + stHost);
 					}
 					Assert.Equal("Disconnected", Get<Label>(myForm, "lblStatus").Text);
 					Assert.Contains("conn_fail.wav", myOut.ToString());

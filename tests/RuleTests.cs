@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
@@ -94,13 +95,16 @@ namespace mStayConnected.Tests
 		}
 
 		[Theory]
-		[InlineData(0, true)]
-		[InlineData(1, false)]
-		public void ATickWhileDisconnectedDialsUnlessNoDial(int inNoDial, bool boDials)
+		[InlineData(0, true, true)]
+		[InlineData(1, true, false)]
+		[InlineData(0, false, false)]
+		public void ATickWhileDisconnectedDialsUnlessNoDialOrNoLine(int inNoDial, bool boLine, bool boDials)
 		{
 			Store("NoDial", Convert.ToString(Convert.ToChar(inNoDial)));
 			frmMain myForm = Open();
 			Raise(myForm, "OnActivated");
+			// A device with no Cellular Line, or one that failed to open, leaves the line null.
+			if (!boLine) typeof(frmMain).GetField("myLine", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(myForm, null);
 			Button myButton = Get<Button>(myForm, "btnConnectNow");
 			Raise(Get<Timer>(myForm, "Timer"), "OnTick");
 			Assert.Equal(boDials, myForm.boThreadRunning);
