@@ -970,21 +970,21 @@ namespace mStayConnected
 				// m" argument makes the program start minimised.
 				string myFileName=myBuffer.ToString()+"\\mStayConnected.lnk";
 				StreamReader myStreamReader = new StreamReader(myFileName);
-				string myLine;
-				myLine=myStreamReader.ReadLine();
+				string myShortcutLine;
+				myShortcutLine=myStreamReader.ReadLine();
 				myStreamReader.Close();
 				// The file is rewritten only when the argument is missing, so repeated calls leave
 				// it unchanged. A missing shortcut throws, and the error is swallowed.
-				if(!myLine.EndsWith("m"))
+				if(!myShortcutLine.EndsWith("m"))
 				{
-					string myString=@"""" + Path.GetFullPath(Assembly.GetExecutingAssembly().GetName().CodeBase) + @""" m";
+					string myShortcut=@"""" + Path.GetFullPath(Assembly.GetExecutingAssembly().GetName().CodeBase) + @""" m";
 					// The length prefix counts the characters of the quoted path plus its
 					// argument, as the shortcut format requires. For example, a quoted path of 20
 					// characters plus " m" gives "22#".
-					myString=Convert.ToString(myString.Length)+@"#"+myString;
+					myShortcut=Convert.ToString(myShortcut.Length)+@"#"+myShortcut;
 					File.Delete(myFileName);
 					StreamWriter myStreamWriter = new StreamWriter(myFileName, false);
-					myStreamWriter.Write(myString);
+					myStreamWriter.Write(myShortcut);
 					myStreamWriter.Close();
 				}
 			}
@@ -1001,18 +1001,18 @@ namespace mStayConnected
 				SHGetSpecialFolderPath(0, myBuffer, CSIDL_STARTUP, 0);
 				string myFileName=myBuffer.ToString()+"\\mStayConnected.lnk";
 				StreamReader myStreamReader = new StreamReader(myFileName);
-				string myLine;
-				myLine=myStreamReader.ReadLine();
+				string myShortcutLine;
+				myShortcutLine=myStreamReader.ReadLine();
 				myStreamReader.Close();
 				// The " m" argument is removed only if it is present. The length prefix is
 				// recomputed for the shorter text.
-				if(myLine.EndsWith("m"))
+				if(myShortcutLine.EndsWith("m"))
 				{
-					string myString=@"""" + Path.GetFullPath(Assembly.GetExecutingAssembly().GetName().CodeBase) + @"""";
-					myString=Convert.ToString(myString.Length)+@"#"+myString;
+					string myShortcut=@"""" + Path.GetFullPath(Assembly.GetExecutingAssembly().GetName().CodeBase) + @"""";
+					myShortcut=Convert.ToString(myShortcut.Length)+@"#"+myShortcut;
 					File.Delete(myFileName);
 					StreamWriter myStreamWriter = new StreamWriter(myFileName, false);
-					myStreamWriter.Write(myString);
+					myStreamWriter.Write(myShortcut);
 					myStreamWriter.Close();
 				}
 			}
@@ -1337,7 +1337,7 @@ namespace mStayConnected
 			// or while the product is not licensed.
 			if (boThreadRunning==false && boLicensed==true)
 			{
-				bool boCloser=false;
+				bool boConnected=false;
 				try 
 				{
 					string myHost = Dns.GetHostName();
@@ -1347,18 +1347,18 @@ namespace mStayConnected
 					if (myIpHostEntry.AddressList[0].ToString()!=IPAddress.Loopback.ToString())
 					{
 						this.Invoke(new EventHandler(this.myIsConnected));
-						boCloser=true;
+						boConnected=true;
 					}
 					else
 					{
 						this.Invoke(new EventHandler(this.myIsDisconnected));
-						boCloser=false;
+						boConnected=false;
 					}
 				}
 				catch
 				{
 					this.Invoke(new EventHandler(this.myIsDisconnected));
-					boCloser=false;
+					boConnected=false;
 				}
 
 				LINEEQUIPSTATE myEquipmentState=0;
@@ -1368,7 +1368,7 @@ namespace mStayConnected
 
 				// A redial starts only when the radio reports full equipment state, the address
 				// check failed, and auto-dial is enabled (NoDial == 0).
-				if((myEquipmentState.ToString()=="FULL")&&(boCloser==false)&&(inNoDial==0))
+				if((myEquipmentState.ToString()=="FULL")&&(boConnected==false)&&(inNoDial==0))
 				{
 					myConnectThread();
 				}
