@@ -535,7 +535,7 @@ namespace mStayConnected
 			string stArg = "";
 			// The first argument is the start-up switch. "m" asks for the window to be minimised
 			// on load.
-			if(stArgArray.Length!=0) stArg=stArgArray[0].ToString();
+			if(stArgArray.Length!=0) stArg=stArgArray[0];
 			// Only one instance runs at a time. If a window with the app title already exists, it
 			// is brought to the front and this process ends.
 			IntPtr WindowToFind = FindWindow(null, myAppName);
@@ -806,9 +806,8 @@ namespace mStayConnected
 					// matches, myLine stays null.
 					if(myDevCaps.LineName=="Cellular Line")
 					{
-						int dwDeviceID = i;
 						LINEMEDIAMODE dwMediaModes = LINEMEDIAMODE.INTERACTIVEVOICE | LINEMEDIAMODE.DATAMODEM;
-						myLine = myTapi.CreateLine(dwDeviceID, dwMediaModes, LINECALLPRIVILEGE.MONITOR | LINECALLPRIVILEGE.OWNER);
+						myLine = myTapi.CreateLine(i, dwMediaModes, LINECALLPRIVILEGE.MONITOR | LINECALLPRIVILEGE.OWNER);
 						// Setting i to the device count ends the loop after the first matching
 						// line.
 						i=myTapi.NumDevices;//get out of loop
@@ -950,8 +949,6 @@ namespace mStayConnected
 			string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase)+"\\conn_fail.wav";
 			Sound mySound = new Sound(path);
 			mySound.Play();
-			path=null;
-			mySound=null;
 		}
 
 		public void myMinimizer(object sender, EventArgs e)
@@ -1115,7 +1112,7 @@ namespace mStayConnected
 				myRegistry.CloseKey(mdw);
 			}
 
-			stAppPath = Assembly.GetExecutingAssembly().GetName().CodeBase.ToString();
+			stAppPath = Assembly.GetExecutingAssembly().GetName().CodeBase;
 
 			// This is the "m" switch written into the Startup shortcut by myEnableMinimize.
 			if (stSwitch=="m")
